@@ -1,0 +1,31 @@
+using QuaviVan.Common;
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.Windows;
+
+namespace QuaviVan.Models
+{
+    public class Database
+    {
+        public static bool create()
+        {
+            bool flag = false;
+            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            myConnection.Open();
+            try
+            {
+                SQLiteCommand cmd = myConnection.CreateCommand();
+                cmd.CommandText = File.ReadAllText(Global.DATABASE_SCRIPT);
+                cmd.ExecuteNonQuery();
+                flag = true;
+                return flag;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "", MessageBoxButton.OK);
+                return flag;
+            }
+        }
+    }
+}

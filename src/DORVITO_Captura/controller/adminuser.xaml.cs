@@ -182,6 +182,7 @@ namespace QuaviVan.Controller
             dtExpiration.Text = string.Empty;
             iTypeSave.Text = string.Empty;
             vError.Text = string.Empty;
+            iExpiration.SelectedIndex = -1;
             iExpiration.SelectedValue = Global.TEXT_TYPE_EXPIRATION_3;
             iExpiration.SelectedIndex = 0;
 

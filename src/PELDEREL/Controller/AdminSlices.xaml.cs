@@ -43,7 +43,7 @@ namespace QuaviVan.Controller
             listSlices = new List<SlicesList>();
             foreach (Slice item in Slice.getAll())
             {
-                string vTypeSlices = Slice.getSlicesById(item.idSlices);
+                string vTypeSlices = TypeSlices.getTypeSlicesById(item.idTypeSlices);
                 SlicesList obj = new SlicesList();
                 obj.idSlices = item.idSlices;
                 obj.idTypeSlices = item.idTypeSlices;
@@ -317,6 +317,7 @@ namespace QuaviVan.Controller
                         vSerialNumber.Text = item.vSerialNumber;
                         vComent.Text = item.vComent;
                         vImageOld.Text = item.vImage;
+                        fileName = item.vImage;
                         string destPath = "";
                         if (item.vImage != string.Empty)
                             destPath = GetDestinationPath(item.vImage, Global.PATH_IMAGE_SLICE);

@@ -224,6 +224,7 @@ namespace QuaviVan.Controller
                         dtCreation.Text = row.dtCreation;
                         dtLastUpdate.Text = row.dtLastUpdate;
                         vImageOld.Text = row.vImage;
+                        fileName = row.vImage;
                         idUserCreation_old = row.idUserCreation;
                         idUserLastUpdate_old = row.idUserLastUpdate;
                         string _path = string.Empty;

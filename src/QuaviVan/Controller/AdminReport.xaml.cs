@@ -144,7 +144,7 @@ namespace QuaviVan.Controller
         {
             if (vCalendar.SelectedDate.HasValue)
             {
-                string date = vCalendar.SelectedDate.Value.ToString(Global.FORMAT_DD_MM_YYYY);
+                string date = vCalendar.SelectedDate.Value.ToString(Global.FORMAT_MM_DD_YYYY);
                 string user = String.Empty;
                 string color = colorGreen;
                 string myStatus = String.Empty;

@@ -11,11 +11,11 @@ namespace QuaviVan.Models
         public static bool create()
         {
             bool flag = false;
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
-                SQLiteCommand cmd = myConnection.CreateCommand();
+                using SQLiteCommand cmd = myConnection.CreateCommand();
                 cmd.CommandText = File.ReadAllText(Global.DATABASE_SCRIPT);
                 cmd.ExecuteNonQuery();
                 flag = true;

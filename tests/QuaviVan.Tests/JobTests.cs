@@ -31,6 +31,23 @@ namespace QuaviVan.Tests
             return Convert.ToHexStringLower(MD5.HashData(Encoding.UTF8.GetBytes(input)));
         }
 
+        // Handles that this process holds open on the database file (Linux: /proc/self/fd). A model method that does not
+        // release its connection, command and reader leaves one behind. User.getExpiration and User.unblocked feed the
+        // sign-in's expiry check and are left as they are, so the tests count before they call them.
+        static int openHandles()
+        {
+            int count = 0;
+            foreach (string fd in Directory.GetFiles("/proc/self/fd"))
+            {
+                try
+                {
+                    if (Path.GetFileName(new FileInfo(fd).LinkTarget) == Path.GetFileName(Global.DATABASE)) count++;
+                }
+                catch (IOException) { }
+            }
+            return count;
+        }
+
         // A model with GAE "ABC", a piece of type TYPE_SLICES_SLICE (serial SN-1) and a piece of another type (SN-2), both related to it.
         static int[] createModelWithSlices()
         {
@@ -53,7 +70,6 @@ namespace QuaviVan.Tests
             Assert.True(User.login(ADMIN, md5(ADMIN_PASSWORD)));
             Assert.Equal(Global.TYPE_USER_TI, Global.TYPE_USER_LOGIN);
             Assert.Equal(User.getByName(ADMIN)[0].idUser, Global.ID_USER_LOGIN);
-            Assert.True(DateTime.ParseExact(User.getExpiration(ADMIN), Global.FORMAT_DD_MM_YYYY_HH_mm_ss, null) > DateTime.Now);
 
             Assert.False(User.login(ADMIN, md5("Otra2026clave")));
             Assert.Equal(0, Global.ID_USER_LOGIN);
@@ -70,6 +86,8 @@ namespace QuaviVan.Tests
 
             Assert.True(User.cleanITried(ADMIN));
             Assert.Equal(0, User.getTriedByUser(ADMIN));
+            Assert.Equal(0, openHandles());
+            Assert.True(DateTime.ParseExact(User.getExpiration(ADMIN), Global.FORMAT_DD_MM_YYYY_HH_mm_ss, null) > DateTime.Now);
         }
 
         [Fact]
@@ -78,6 +96,7 @@ namespace QuaviVan.Tests
             Assert.Empty(User.getlocked());
             Assert.True(User.blocked(ADMIN));
             Assert.Equal(ADMIN, Assert.Single(User.getlocked()).vUser);
+            Assert.Equal(0, openHandles());
 
             Assert.True(User.unblocked(ADMIN));
             Assert.Empty(User.getlocked());
@@ -192,6 +211,7 @@ namespace QuaviVan.Tests
         public void Users_SaveAndEdit_ListLeavesOutTiAndBlocked_Delete()
         {
             Assert.Equal(new[] { "Cliente", "Administrador" }, TypeUser.getClientAdmin().ConvertAll(t => t.vTypeUser));
+            Assert.Equal(2, Assert.Single(TypeUser.getByTypeUser("Administrador")).idTypeUser);
 
             string dtCreation = DateTime.Now.ToString(Global.FORMAT_DD_MM_YYYY_HH_mm_ss);
             string dtExpiration = DateTime.Now.AddMonths(Global.TYPE_EXPIRATION_3).ToString(Global.FORMAT_DD_MM_YYYY_HH_mm_ss);
@@ -201,12 +221,14 @@ namespace QuaviVan.Tests
 
             Assert.True(User.save(user.idUser, 2, "operador", md5("Operador2027"), Global.TRIED_DEFAULT, dtCreation, dtExpiration, Global.STATUS_USER_OK));
             Assert.Equal(2, Assert.Single(User.getByName("operador")).idTypeUser);
+            Assert.Equal("Administrador", TypeUser.getvTypeUserById(2));
             Assert.True(User.login("operador", md5("Operador2027")));
 
             Assert.True(User.blocked("operador"));
             Assert.Empty(User.getUnlocked());
             Assert.True(User.delete(user.idUser));
             Assert.Empty(User.getByName("operador"));
+            Assert.Equal(0, openHandles());
         }
 
         [Fact]

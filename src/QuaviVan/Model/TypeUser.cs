@@ -20,18 +20,14 @@ namespace QuaviVan.Models
         public static List<TypeUser> getClientAdmin()
         {
             List<TypeUser> lstTypeUser = new List<TypeUser>();
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
                 string query = "SELECT * FROM " + Global.TABLE_TYPE_USER + " WHERE idTypeUser < "+ Global.TYPE_USER_TI.ToString() +";";
 
-                command = new SQLiteCommand(query, con);
-                dr = command.ExecuteReader();
+                using SQLiteCommand command = new SQLiteCommand(query, con);
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     lstTypeUser.Add(new TypeUser(int.Parse(dr["idTypeUser"].ToString()), dr["vTypeUser"].ToString()));
@@ -48,18 +44,14 @@ namespace QuaviVan.Models
         public static List<TypeUser> getAll()
         {
             List<TypeUser> lstTypeUser = new List<TypeUser>();
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
                 string query = "SELECT * FROM " + Global.TABLE_TYPE_USER + ";";
 
-                command = new SQLiteCommand(query, con);
-                dr = command.ExecuteReader();
+                using SQLiteCommand command = new SQLiteCommand(query, con);
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     lstTypeUser.Add(new TypeUser(int.Parse(dr["idTypeUser"].ToString()), dr["vTypeUser"].ToString()));
@@ -76,19 +68,15 @@ namespace QuaviVan.Models
         public static List<TypeUser> getByTypeUser(string vTypeUser)
         {
             List<TypeUser> lstTypeUser = new List<TypeUser>();
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
                 string query = "SELECT * FROM " + Global.TABLE_TYPE_USER + " WHERE vTypeUser = @vTypeUser;";
 
-                command = new SQLiteCommand(query, con);
+                using SQLiteCommand command = new SQLiteCommand(query, con);
                 command.Parameters.AddWithValue("@vTypeUser", vTypeUser ?? string.Empty);
-                dr = command.ExecuteReader();
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     lstTypeUser.Add(new TypeUser(int.Parse(dr["idTypeUser"].ToString()), dr["vTypeUser"].ToString()));
@@ -105,18 +93,14 @@ namespace QuaviVan.Models
         public static List<TypeUser> getByidTypeUser(int idTypeUser)
         {
             List<TypeUser> lstTypeUser = new List<TypeUser>();
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
                 string query = "SELECT * FROM " + Global.TABLE_TYPE_USER + " WHERE idTypeUser = " + idTypeUser.ToString() + ";";
 
-                command = new SQLiteCommand(query, con);
-                dr = command.ExecuteReader();
+                using SQLiteCommand command = new SQLiteCommand(query, con);
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     lstTypeUser.Add(new TypeUser(int.Parse(dr["idTypeUser"].ToString()), dr["vTypeUser"].ToString()));
@@ -133,19 +117,15 @@ namespace QuaviVan.Models
         public static string getvTypeUserById(int idTypeUser)
         {
             string vTypeUser = string.Empty;
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
                 string query = "SELECT * FROM " + Global.TABLE_TYPE_USER +
                     " WHERE idTypeUser = "+ idTypeUser.ToString() +";";
 
-                command = new SQLiteCommand(query, con);
-                dr = command.ExecuteReader();
+                using SQLiteCommand command = new SQLiteCommand(query, con);
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     vTypeUser = dr["vTypeUser"].ToString();

@@ -39,10 +39,10 @@ namespace QuaviVan.Models
             try
             {
                 string sql = "SELECT * FROM " + Global.TABLE_USER + " WHERE vUser=@vUser AND vPassword = @vPassword AND iStatus = "+ Global.STATUS_USER_OK ;
-                SQLiteCommand cmd = new SQLiteCommand(sql, conn);
+                using SQLiteCommand cmd = new SQLiteCommand(sql, conn);
                 cmd.Parameters.AddWithValue("@vUser", vUser);
                 cmd.Parameters.AddWithValue("@vPassword", vPassword);
-                SQLiteDataReader reader = cmd.ExecuteReader();
+                using SQLiteDataReader reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
                     result = true;
@@ -66,13 +66,13 @@ namespace QuaviVan.Models
         public static List<User> getAll()
         {
             List<User> users = new List<User>();
-            SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             conn.Open();
             try
             {
                 string sql = "SELECT * FROM " + Global.TABLE_USER + ";";
-                SQLiteCommand cmd = new SQLiteCommand(sql, conn);
-                SQLiteDataReader reader = cmd.ExecuteReader();
+                using SQLiteCommand cmd = new SQLiteCommand(sql, conn);
+                using SQLiteDataReader reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
                     users.Add(new User(int.Parse(reader["idUser"].ToString()), int.Parse(reader["idTypeUser"].ToString()), reader["vUser"].ToString(), reader["vPassword"].ToString(), int.Parse(reader["iTried"].ToString()), reader["dtCreation"].ToString(), reader["dtExpiration"].ToString(), int.Parse(reader["iStatus"].ToString())));
@@ -89,13 +89,13 @@ namespace QuaviVan.Models
         public static List<User> getUnlocked()
         {
             List<User> users = new List<User>();
-            SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             conn.Open();
             try
             {
                 string sql = "SELECT * FROM " + Global.TABLE_USER + " WHERE  iStatus = " + Global.STATUS_USER_OK + " AND idTypeUser < " + Global.TYPE_USER_TI + ";";
-                SQLiteCommand cmd = new SQLiteCommand(sql, conn);
-                SQLiteDataReader reader = cmd.ExecuteReader();
+                using SQLiteCommand cmd = new SQLiteCommand(sql, conn);
+                using SQLiteDataReader reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
                     users.Add(new User(int.Parse(reader["idUser"].ToString()), int.Parse(reader["idTypeUser"].ToString()), reader["vUser"].ToString(), reader["vPassword"].ToString(), int.Parse(reader["iTried"].ToString()), reader["dtCreation"].ToString(), reader["dtExpiration"].ToString(), int.Parse(reader["iStatus"].ToString())));
@@ -112,13 +112,13 @@ namespace QuaviVan.Models
         public static List<User> getlocked()
         {
             List<User> users = new List<User>();
-            SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             conn.Open();
             try
             {
                 string sql = "SELECT * FROM " + Global.TABLE_USER + " WHERE  iStatus = " + Global.STATUS_USER_STANDBAY + ";";
-                SQLiteCommand cmd = new SQLiteCommand(sql, conn);
-                SQLiteDataReader reader = cmd.ExecuteReader();
+                using SQLiteCommand cmd = new SQLiteCommand(sql, conn);
+                using SQLiteDataReader reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
                     users.Add(new User(int.Parse(reader["idUser"].ToString()), int.Parse(reader["idTypeUser"].ToString()), reader["vUser"].ToString(), reader["vPassword"].ToString(), int.Parse(reader["iTried"].ToString()), reader["dtCreation"].ToString(), reader["dtExpiration"].ToString(), int.Parse(reader["iStatus"].ToString())));
@@ -135,14 +135,14 @@ namespace QuaviVan.Models
         public static List<User> getByName(string vUser)
         {
             List<User> users = new List<User>();
-            SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             conn.Open();
             try
             {
                 string sql = "SELECT * FROM " + Global.TABLE_USER + " WHERE vUser = @vUser;";
-                SQLiteCommand cmd = new SQLiteCommand(sql, conn);
+                using SQLiteCommand cmd = new SQLiteCommand(sql, conn);
                 cmd.Parameters.AddWithValue("@vUser", vUser);
-                SQLiteDataReader reader = cmd.ExecuteReader();
+                using SQLiteDataReader reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
                     users.Add(new User(int.Parse(reader["idUser"].ToString()), int.Parse(reader["idTypeUser"].ToString()), reader["vUser"].ToString(), reader["vPassword"].ToString(), int.Parse(reader["iTried"].ToString()), reader["dtCreation"].ToString(), reader["dtExpiration"].ToString(), int.Parse(reader["iStatus"].ToString())));
@@ -159,14 +159,14 @@ namespace QuaviVan.Models
         public static bool existUser(string vUser)
         {
             bool result = false;
-            SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             conn.Open();
             try
             {
                 string sql = "SELECT * FROM " + Global.TABLE_USER + " WHERE vUser = @vUser;";
-                SQLiteCommand cmd = new SQLiteCommand(sql, conn);
+                using SQLiteCommand cmd = new SQLiteCommand(sql, conn);
                 cmd.Parameters.AddWithValue("@vUser", vUser);
-                SQLiteDataReader reader = cmd.ExecuteReader();
+                using SQLiteDataReader reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
                     result = true;
@@ -183,14 +183,14 @@ namespace QuaviVan.Models
         public static int getTriedByUser(string vUser)
         {
             int tried = 0;
-            SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             conn.Open();
             try
             {
                 string sql = "SELECT * FROM " + Global.TABLE_USER + " WHERE vUser = @vUser;";
-                SQLiteCommand cmd = new SQLiteCommand(sql, conn);
+                using SQLiteCommand cmd = new SQLiteCommand(sql, conn);
                 cmd.Parameters.AddWithValue("@vUser", vUser);
-                SQLiteDataReader reader = cmd.ExecuteReader();
+                using SQLiteDataReader reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
                     tried =int.Parse(reader["iTried"].ToString());
@@ -207,13 +207,13 @@ namespace QuaviVan.Models
         public static string getById(int idUser)
         {
             string result = string.Empty;
-            SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             conn.Open();
             try
             {
                 string sql = "SELECT * FROM " + Global.TABLE_USER + " WHERE idUser = " + idUser + ";";
-                SQLiteCommand cmd = new SQLiteCommand(sql, conn);
-                SQLiteDataReader reader = cmd.ExecuteReader();
+                using SQLiteCommand cmd = new SQLiteCommand(sql, conn);
+                using SQLiteDataReader reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
                     result = reader["vUser"].ToString();
@@ -229,11 +229,11 @@ namespace QuaviVan.Models
         public static bool save(int idUser, int idTypeUser, string vUser, string vPassword, int iTried, string dtCreation, string dtExpiration, int iStatus)
         {
             bool result = false;
-            SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             conn.Open();
             try
             {
-                SQLiteCommand cmd = conn.CreateCommand();
+                using SQLiteCommand cmd = conn.CreateCommand();
                 if (idUser > 0)
                 {
                     cmd.CommandText = " UPDATE " + Global.TABLE_USER + " SET idTypeUser = " + idTypeUser + ", vUser = @vUser, vPassword = @vPassword, iTried = " + iTried + ", dtCreation = @dtCreation, dtExpiration = @dtExpiration, iStatus = " + iStatus + " WHERE idUser = " + idUser + ";";
@@ -259,11 +259,11 @@ namespace QuaviVan.Models
         public static bool delete(int idUser)
         {
             bool result = false;
-            SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             conn.Open();
             try
             {
-                SQLiteCommand cmd = conn.CreateCommand();
+                using SQLiteCommand cmd = conn.CreateCommand();
                 cmd.CommandText = "DELETE FROM " + Global.TABLE_USER + " WHERE idUser = " + idUser + ";";
                 cmd.ExecuteNonQuery();
                 result = true;
@@ -286,9 +286,9 @@ namespace QuaviVan.Models
                 {
                     int tried = User.getTriedByUser(vUser);
                     tried++;
-                    SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+                    using SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
                     conn.Open();
-                    SQLiteCommand cmd = conn.CreateCommand();
+                    using SQLiteCommand cmd = conn.CreateCommand();
                     cmd.CommandText = " UPDATE " + Global.TABLE_USER + " SET iTried = " + tried + " WHERE vUser = @vUser;";
                     cmd.Parameters.AddWithValue("@vUser", vUser);
                     cmd.ExecuteNonQuery();
@@ -316,9 +316,9 @@ namespace QuaviVan.Models
                 {
                     int tried = User.getTriedByUser(vUser);
                     tried++;
-                    SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+                    using SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
                     conn.Open();
-                    SQLiteCommand cmd = conn.CreateCommand();
+                    using SQLiteCommand cmd = conn.CreateCommand();
                     cmd.CommandText = " UPDATE " + Global.TABLE_USER + " SET iStatus = " + Global.STATUS_USER_STANDBAY + " WHERE vUser = @vUser;";
                     cmd.Parameters.AddWithValue("@vUser", vUser);
                     cmd.ExecuteNonQuery();
@@ -378,9 +378,9 @@ namespace QuaviVan.Models
                 bool existUser = User.existUser(vUser);
                 if (existUser)
                 {                    
-                    SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+                    using SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
                     conn.Open();
-                    SQLiteCommand cmd = conn.CreateCommand();
+                    using SQLiteCommand cmd = conn.CreateCommand();
                     cmd.CommandText = " UPDATE " + Global.TABLE_USER + " SET iTried = " + 0 + " WHERE vUser = @vUser;";
                     cmd.Parameters.AddWithValue("@vUser", vUser);
                     cmd.ExecuteNonQuery();
@@ -402,14 +402,14 @@ namespace QuaviVan.Models
         public static int getStatus(string vUser)
         {
             int result = 0;            
-            SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             conn.Open();
             try
             {
                 string sql = "SELECT * FROM " + Global.TABLE_USER + " WHERE vUser = @vUser;";
-                SQLiteCommand cmd = new SQLiteCommand(sql, conn);
+                using SQLiteCommand cmd = new SQLiteCommand(sql, conn);
                 cmd.Parameters.AddWithValue("@vUser", vUser);
-                SQLiteDataReader reader = cmd.ExecuteReader();
+                using SQLiteDataReader reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {                    
                     result = int.Parse(reader["iStatus"].ToString());                    
@@ -426,13 +426,13 @@ namespace QuaviVan.Models
         public static string getUserById(int idUser)
         {
             string result = string.Empty;
-            SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             conn.Open();
             try
             {
                 string sql = "SELECT * FROM " + Global.TABLE_USER + " WHERE idUser = " + idUser + ";";
-                SQLiteCommand cmd = new SQLiteCommand(sql, conn);
-                SQLiteDataReader reader = cmd.ExecuteReader();
+                using SQLiteCommand cmd = new SQLiteCommand(sql, conn);
+                using SQLiteDataReader reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {                    
                     result = reader["vUser"].ToString();

@@ -33,14 +33,14 @@ namespace QuaviVan.Models
         public static List<Model> getByModel(string vModel)
         {
             List<Model> model = new List<Model>();
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
                 string query = @"SELECT * FROM " + Global.TABLE_MODEL + " WHERE vModel = @vModel;";
-                SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
+                using SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
                 sqlite_cmd.Parameters.AddWithValue("@vModel", vModel ?? "");
-                SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
+                using SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
                 while (myReader.Read())
                 {
                     model.Add(new Model(Int32.Parse(myReader["idModel"].ToString()),
@@ -64,14 +64,14 @@ namespace QuaviVan.Models
         public static List<Model> getByGae(string vGae)
         {
             List<Model> model = new List<Model>();
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
                 string query = @"SELECT * FROM " + Global.TABLE_MODEL + " WHERE vGae = @vGae;";
-                SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
+                using SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
                 sqlite_cmd.Parameters.AddWithValue("@vGae", vGae ?? "");
-                SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
+                using SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
                 while (myReader.Read())
                 {
                     model.Add(new Model(Int32.Parse(myReader["idModel"].ToString()),
@@ -95,13 +95,13 @@ namespace QuaviVan.Models
         public static List<Model> getModelByIdSlice(int idSlices)
         {
             List<Model> model = new List<Model>();
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
                 string query = @"SELECT * FROM " + Global.TABLE_RELATION_SLICES_MODEL + " INNER JOIN "+ Global.TABLE_MODEL + " ON Model.idModel = RelationSlicesModel.idModel WHERE idSlices = " + idSlices + ";";
-                SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
-                SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
+                using SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
+                using SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
                 while (myReader.Read())
                 {
                     model.Add(new Model(Int32.Parse(myReader["idModel"].ToString()),
@@ -125,13 +125,13 @@ namespace QuaviVan.Models
         public static List<Model> getAll()
         {
             List<Model> model = new List<Model>();
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
                 string query = @"SELECT * FROM " + Global.TABLE_MODEL + ";";
-                SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
-                SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
+                using SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
+                using SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
                 while (myReader.Read())
                 {
                     model.Add(new Model(Int32.Parse(myReader["idModel"].ToString()), 
@@ -155,20 +155,18 @@ namespace QuaviVan.Models
         public static bool save(int idModel, int idUserCreation, int idUserLastUpdate, string vModel, string vModelSAP, string vGae, string vImage, string dtCreation, string dtLastUpdate)
         {
             bool flag = false;
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
-                SQLiteCommand cmd = myConnection.CreateCommand();
+                using SQLiteCommand cmd = myConnection.CreateCommand();
                 if (idModel > 0)
                 {
                     cmd.CommandText = " UPDATE " + Global.TABLE_MODEL + " SET idUserCreation = " + idUserCreation + ", idUserLastUpdate = " + idUserLastUpdate + ", vModel = @vModel, vModelSAP = @vModelSAP, vGae = @vGae, vImage = @vImage, dtCreation = @dtCreation, dtLastUpdate = @dtLastUpdate WHERE idModel = " + idModel + ";";
-                    flag = true;
                 }
                 else
                 {
                     cmd.CommandText = "INSERT INTO " + Global.TABLE_MODEL + " (idUserCreation, idUserLastUpdate,vModel,vModelSAP,vGae,vImage,dtCreation,dtLastUpdate) VALUES(" + idUserCreation + ", " + idUserLastUpdate + ", @vModel, @vModelSAP, @vGae, @vImage, @dtCreation, @dtLastUpdate);";
-                    flag = true;
                 }
                 cmd.Parameters.AddWithValue("@vModel", vModel ?? "");
                 cmd.Parameters.AddWithValue("@vModelSAP", vModelSAP ?? "");
@@ -178,6 +176,7 @@ namespace QuaviVan.Models
                 cmd.Parameters.AddWithValue("@dtLastUpdate", dtLastUpdate ?? "");
 
                 cmd.ExecuteNonQuery();
+                flag = true;
                 return flag;
             }
             catch (Exception ex)
@@ -189,11 +188,11 @@ namespace QuaviVan.Models
         public static bool delete(int idModel)
         {
             bool flag = false;
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
-                SQLiteCommand cmd = myConnection.CreateCommand();
+                using SQLiteCommand cmd = myConnection.CreateCommand();
                 cmd.CommandText = "DELETE FROM " + Global.TABLE_MODEL + " WHERE idModel = " + idModel + ";";
                 cmd.ExecuteNonQuery();
                 flag = true;

@@ -19,23 +19,22 @@ namespace QuaviVan.Models
         public static bool save(int idRelationSlicesModel, int idModel, int idSlices)
         {
             bool flag = false;
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
-                SQLiteCommand cmd = myConnection.CreateCommand();
+                using SQLiteCommand cmd = myConnection.CreateCommand();
                 if (idRelationSlicesModel > 0)
                 {
                     cmd.CommandText = " UPDATE " + Global.TABLE_RELATION_SLICES_MODEL + " SET idModel = " + idModel + ", idSlices = " + idSlices + " WHERE idRelationSlicesModel = " + idRelationSlicesModel + ";";
-                    flag = true;
                 }
                 else
                 {
                     cmd.CommandText = "INSERT INTO " + Global.TABLE_RELATION_SLICES_MODEL + " (idModel, idSlices) VALUES(" + idModel + ", " + idSlices + ");";
-                    flag = true;
                 }
 
                 cmd.ExecuteNonQuery();
+                flag = true;
                 return flag;
             }
             catch (Exception ex)
@@ -48,13 +47,13 @@ namespace QuaviVan.Models
         public static bool exist(int idSlices)
         {
             bool flag = false;
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
                 string query = @"SELECT * FROM " + Global.TABLE_RELATION_SLICES_MODEL + " WHERE idSlices = " + idSlices + ";";
-                SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
-                SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
+                using SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
+                using SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
                 while (myReader.Read())
                 {
                     flag = true;
@@ -70,11 +69,11 @@ namespace QuaviVan.Models
         public static bool delete(int idSlices)
         {
             bool flag = false;
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
-                SQLiteCommand cmd = myConnection.CreateCommand();
+                using SQLiteCommand cmd = myConnection.CreateCommand();
                 cmd.CommandText = "DELETE FROM " + Global.TABLE_RELATION_SLICES_MODEL + " WHERE idSlices = " + idSlices + ";";
                 cmd.ExecuteNonQuery();
                 flag = true;
@@ -90,13 +89,13 @@ namespace QuaviVan.Models
         public static bool existRelation(int idSlices, int idModel)
         {
             bool flag = false;
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
                 string query = @"SELECT * FROM " + Global.TABLE_RELATION_SLICES_MODEL + " WHERE idSlices = " + idSlices + " AND idModel = " + idModel + ";";
-                SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
-                SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
+                using SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
+                using SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
                 while (myReader.Read())
                 {
                     flag = true;

@@ -176,9 +176,11 @@ namespace QuaviVan.Tests
             Assert.Single(Model.getByGae("ABD"));
             Assert.Empty(Model.getByGae("ABC"));
             Assert.Single(Model.getByModel("Modelo B"));
+            Assert.Equal(ADMIN, User.getUserById(model.idUserCreation));
 
             Assert.True(Model.delete(idModel));
             Assert.Empty(Model.getAll());
+            Assert.Equal(0, openHandles());
         }
 
         [Fact]
@@ -189,6 +191,7 @@ namespace QuaviVan.Tests
             Slice slice = Slice.getAll()[0];
             Assert.Equal("Pieza", TypeSlices.getTypeSlicesById(slice.idTypeSlices));
             Assert.Equal(Global.TYPE_SLICES_SLICE, Assert.Single(TypeSlices.getTypeSlices("Pieza")).id);
+            Assert.Equal("Pieza", Assert.Single(TypeSlices.getAll()).Nombre);
 
             Assert.True(RelationSlicesModel.existRelation(ids[1], ids[0]));
             Assert.False(RelationSlicesModel.existRelation(ids[1], ids[0] + 1));
@@ -205,6 +208,7 @@ namespace QuaviVan.Tests
 
             Assert.True(Slice.delete(ids[1]));
             Assert.Single(Slice.getAll());
+            Assert.Equal(0, openHandles());
         }
 
         [Fact]
@@ -241,6 +245,12 @@ namespace QuaviVan.Tests
             MessageBox.LastMessage = null;
             Assert.False(User.save(0, 1, "operador", "x", 0, "", "", Global.STATUS_USER_OK));
             Assert.Contains("no such table", MessageBox.LastMessage);
+
+            // A save that fails is reported as failed, not as saved.
+            Assert.False(Model.save(0, 1, 1, "Modelo A", "SAP-A", "ABC", "a.png", "", ""));
+            Assert.False(Slice.save(0, Global.TYPE_SLICES_SLICE, "Tarjeta", "", "SN-1", "", ""));
+            Assert.False(RelationSlicesModel.save(0, 1, 1));
+            Assert.Equal(0, openHandles());
         }
     }
 }

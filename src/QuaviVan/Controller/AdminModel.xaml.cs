@@ -172,7 +172,7 @@ namespace QuaviVan.Controller
                 if (iTypeSave.Text == Common.Global.TYPE_SAVE_EDIT.ToString())
                 {
                     iUserCreation = idUserCreation_old;
-                    iUserLastUpdate = idUserLastUpdate_old;
+                    dateActual = dtCreation.Text;
                 }
                 //Image save 
                 if (pathImage != null)

@@ -30,18 +30,14 @@ namespace QuaviVan.Models
         public static List<Slice> getAll()
         {
             List<Slice> lstSlice = new List<Slice>();
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
                 string query = "SELECT * FROM " + Global.TABLE_SLICES + ";";
 
-                command = new SQLiteCommand(query, con);
-                dr = command.ExecuteReader();
+                using SQLiteCommand command = new SQLiteCommand(query, con);
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     lstSlice.Add(new Slice(int.Parse(dr["idSlices"].ToString()),
@@ -64,19 +60,15 @@ namespace QuaviVan.Models
         public static string getSlicesById(int idSlices)
         {
             string vSlices = string.Empty;
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
                 string query = "SELECT * FROM " + Global.TABLE_SLICES +
                     " WHERE idSlices = "+ idSlices.ToString()+";";
 
-                command = new SQLiteCommand(query, con);
-                dr = command.ExecuteReader();
+                using SQLiteCommand command = new SQLiteCommand(query, con);
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     vSlices = dr["vSlices"].ToString();
@@ -93,20 +85,16 @@ namespace QuaviVan.Models
         public static List<Slice> getBySlice(string vSlices)
         {
             List<Slice> lstSlice = new List<Slice>();
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
                 string query = "SELECT * FROM " + Global.TABLE_SLICES +
                     " WHERE vSlices = @vSlices;";
 
-                command = new SQLiteCommand(query, con);
+                using SQLiteCommand command = new SQLiteCommand(query, con);
                 command.Parameters.AddWithValue("@vSlices", vSlices ?? string.Empty);
-                dr = command.ExecuteReader();
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     lstSlice.Add(new Slice(int.Parse(dr["idSlices"].ToString()),
@@ -129,11 +117,7 @@ namespace QuaviVan.Models
         public static List<Slice> getSliceByGae(string vGae,string vSerialNumber)
         {
             List<Slice> lstSlice = new List<Slice>();
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
@@ -143,10 +127,10 @@ namespace QuaviVan.Models
                     " INNER JOIN "+ Global.TABLE_MODEL+" ON Model.idModel = RelationSlicesModel.idModel " +
                     " WHERE Model.vGae = @vGae AND Slices.idTypeSlices = "+Global.TYPE_SLICES_SLICE.ToString()+" AND Slices.vSerialNumber = @vSerialNumber;";
 
-                command = new SQLiteCommand(query, con);
+                using SQLiteCommand command = new SQLiteCommand(query, con);
                 command.Parameters.AddWithValue("@vGae", vGae ?? string.Empty);
                 command.Parameters.AddWithValue("@vSerialNumber", vSerialNumber ?? string.Empty);
-                dr = command.ExecuteReader();
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     lstSlice.Add(new Slice(int.Parse(dr["idSlices"].ToString()),
@@ -169,11 +153,7 @@ namespace QuaviVan.Models
         public static List<Slice> getReleaseByGae(string vGae)
         {
             List<Slice> lstSlice = new List<Slice>();
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
@@ -183,9 +163,9 @@ namespace QuaviVan.Models
                     " INNER JOIN " + Global.TABLE_MODEL + " ON Model.idModel = RelationSlicesModel.idModel " +
                     " WHERE Model.vGae = @vGae;";
 
-                command = new SQLiteCommand(query, con);
+                using SQLiteCommand command = new SQLiteCommand(query, con);
                 command.Parameters.AddWithValue("@vGae", vGae ?? string.Empty);
-                dr = command.ExecuteReader();
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     lstSlice.Add(new Slice(int.Parse(dr["idSlices"].ToString()),
@@ -208,20 +188,16 @@ namespace QuaviVan.Models
         public static List<Slice> getBySerialNumber(string vSerialNumber)
         {
             List<Slice> lstSlice = new List<Slice>();
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
                 string query = "SELECT * FROM " + Global.TABLE_SLICES +
                     " WHERE vSerialNumber = @vSerialNumber;";
 
-                command = new SQLiteCommand(query, con);
+                using SQLiteCommand command = new SQLiteCommand(query, con);
                 command.Parameters.AddWithValue("@vSerialNumber", vSerialNumber ?? string.Empty);
-                dr = command.ExecuteReader();
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     lstSlice.Add(new Slice(int.Parse(dr["idSlices"].ToString()),
@@ -244,13 +220,11 @@ namespace QuaviVan.Models
         public static bool save(int idSlices, int idTypeSlices, string vSlices, string vComent, string vSerialNumber, string vImage, string dtCreation)
         {
             bool ret = false;
-            SQLiteConnection con;
-            SQLiteCommand command;
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
-                command = con.CreateCommand();
+                using SQLiteCommand command = con.CreateCommand();
                 if (idSlices > 0)
                 {
                     command.CommandText = " UPDATE " + Global.TABLE_SLICES +
@@ -261,13 +235,11 @@ namespace QuaviVan.Models
                         ", vImage = @vImage" +
                         ", dtCreation = @dtCreation" +
                         " WHERE idSlices = " + idSlices.ToString() + ";";
-                    ret = true;
                 }
                 else
                 {
                     command.CommandText = "INSERT INTO " + Global.TABLE_SLICES + " (idTypeSlices, vSlices,vComent,vSerialNumber,vImage,dtCreation)" +
                         " VALUES(" + idTypeSlices.ToString() + ", @vSlices, @vComent, @vSerialNumber, @vImage, @dtCreation);";
-                    ret = true;
                 }
                 command.Parameters.AddWithValue("@vSlices", vSlices ?? string.Empty);
                 command.Parameters.AddWithValue("@vComent", vComent ?? string.Empty);
@@ -276,6 +248,7 @@ namespace QuaviVan.Models
                 command.Parameters.AddWithValue("@dtCreation", dtCreation ?? string.Empty);
 
                 command.ExecuteNonQuery();
+                ret = true;
                 return ret;
             }
             catch (Exception ex)
@@ -287,13 +260,11 @@ namespace QuaviVan.Models
         public static bool delete(int idSlices)
         {
             bool ret = false;
-            SQLiteConnection con;
-            SQLiteCommand command;
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
-                command = con.CreateCommand();
+                using SQLiteCommand command = con.CreateCommand();
                 command.CommandText = "DELETE FROM " + Global.TABLE_SLICES + " WHERE idSlices = " + idSlices.ToString() + ";";
                 command.ExecuteNonQuery();
                 ret = true;

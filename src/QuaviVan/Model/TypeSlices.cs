@@ -20,17 +20,13 @@ namespace QuaviVan.Models
         public static List<TypeSlices> getAll()
         {
             List<TypeSlices> lstTypeSlices = new List<TypeSlices>();
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
                 string query = "SELECT * FROM " + Global.TABLE_TYPE_SLICES + ";";
-                command = new SQLiteCommand(query, con);
-                dr = command.ExecuteReader();
+                using SQLiteCommand command = new SQLiteCommand(query, con);
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     lstTypeSlices.Add(new TypeSlices(int.Parse(dr["idTypeSlices"].ToString()), dr["vTypeSlices"].ToString()));
@@ -47,18 +43,14 @@ namespace QuaviVan.Models
         public static List<TypeSlices> getTypeSlices(string vTypeSlices)
         {
             List<TypeSlices> lstTypeSlices = new List<TypeSlices>();
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
                 string query = "SELECT * FROM " + Global.TABLE_TYPE_SLICES + " WHERE vTypeSlices = @vTypeSlices;";
-                command = new SQLiteCommand(query, con);
+                using SQLiteCommand command = new SQLiteCommand(query, con);
                 command.Parameters.AddWithValue("@vTypeSlices", vTypeSlices ?? string.Empty);
-                dr = command.ExecuteReader();
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     lstTypeSlices.Add(new TypeSlices(int.Parse(dr["idTypeSlices"].ToString()), dr["vTypeSlices"].ToString()));
@@ -75,17 +67,13 @@ namespace QuaviVan.Models
         public static List<TypeSlices> getById(int idTypeSlices)
         {
             List<TypeSlices> lstTypeSlices = new List<TypeSlices>();
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
                 string query = "SELECT * FROM " + Global.TABLE_TYPE_SLICES + " WHERE idTypeSlices = " + idTypeSlices.ToString() + ";";
-                command = new SQLiteCommand(query, con);
-                dr = command.ExecuteReader();
+                using SQLiteCommand command = new SQLiteCommand(query, con);
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     lstTypeSlices.Add(new TypeSlices(int.Parse(dr["idTypeSlices"].ToString()), dr["vTypeSlices"].ToString()));
@@ -102,19 +90,15 @@ namespace QuaviVan.Models
         public static string getTypeSlicesById(int idTypeSlices)
         {
             string vTypeSlices = string.Empty;
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
                 string query = "SELECT * FROM " + Global.TABLE_TYPE_SLICES + 
                     " WHERE idTypeSlices = " + idTypeSlices.ToString() + ";";
 
-                command = new SQLiteCommand(query, con);
-                dr = command.ExecuteReader();
+                using SQLiteCommand command = new SQLiteCommand(query, con);
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     vTypeSlices = dr["vTypeSlices"].ToString();

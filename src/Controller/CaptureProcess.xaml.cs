@@ -72,8 +72,6 @@ namespace QuaviVan.Controller
         {
             InitializeComponent();
             loadControl();
-
-            Loaded += CaptureProcess_Loaded;
         }
 
         private void title_PreviewMouseDown(object sender, MouseButtonEventArgs e)
@@ -214,7 +212,7 @@ namespace QuaviVan.Controller
             }
         }
 
-        private void vSerialNumber_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        private void vSerialNumber_TextChanged(object sender, TextChangedEventArgs e)
         {
             valProgressBar();
         }
@@ -297,12 +295,12 @@ namespace QuaviVan.Controller
             return val;
         }
 
-        private void vSerialNumber2_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        private void vSerialNumber2_TextChanged(object sender, TextChangedEventArgs e)
         {
             valProgressBar();
         }
 
-        private void vSlicesModel_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        private void vSlicesModel_TextChanged(object sender, TextChangedEventArgs e)
         {
             valProgressBar();
         }
@@ -699,6 +697,15 @@ namespace QuaviVan.Controller
             else
             {
                 contImageReport.Visibility = Visibility.Hidden;
+            }
+        }
+
+        private void CaptureProcess_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (LocalWebCam != null)
+            {
+                LocalWebCam.SignalToStop();
+                LocalWebCam.WaitForStop();
             }
         }
 

@@ -40,7 +40,7 @@ namespace QuaviVan.Models
         public static List<Report> getAll()
         {
             List<Report> report = new List<Report>();
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
@@ -51,8 +51,8 @@ namespace QuaviVan.Models
                     + " INNER JOIN " + Global.TABLE_USER
                     + " on User.idUser = Report.idUser;";
 
-                SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
-                SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
+                using SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
+                using SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
                 while (myReader.Read())
                 {
                     report.Add(new Report(Int32.Parse(myReader["idReport"].ToString()),
@@ -76,7 +76,7 @@ namespace QuaviVan.Models
         public static int getIdBySerialNumber(string vSerialNumber)
         {
             int flag = 0;
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
@@ -88,9 +88,9 @@ namespace QuaviVan.Models
                     + " on User.idUser = Report.idUser"
                     + " WHERE vSerialNumber = @vSerialNumber;";
 
-                SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
+                using SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
                 sqlite_cmd.Parameters.AddWithValue("@vSerialNumber", vSerialNumber ?? "");
-                SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
+                using SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
                 while (myReader.Read())
                 {
                    flag = Int32.Parse(myReader["idReport"].ToString());                        
@@ -107,7 +107,7 @@ namespace QuaviVan.Models
         public static List<Report> getBySerialNumber(string vSerialNumber)
         {
             List<Report> report = new List<Report>();
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
@@ -119,9 +119,9 @@ namespace QuaviVan.Models
                     + " on User.idUser = Report.idUser"
                     + " WHERE vSerialNumber = @vSerialNumber;";
 
-                SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
+                using SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
                 sqlite_cmd.Parameters.AddWithValue("@vSerialNumber", vSerialNumber ?? "");
-                SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
+                using SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
                 while (myReader.Read())
                 {
                     report.Add(new Report(Int32.Parse(myReader["idReport"].ToString()),
@@ -142,7 +142,7 @@ namespace QuaviVan.Models
         public static List<Report> getByDate(string dtCreation)
         {
             List<Report> report = new List<Report>();
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
@@ -154,9 +154,9 @@ namespace QuaviVan.Models
                     + " on User.idUser = Report.idUser"
                     + " WHERE Report.dtCreation LIKE @dtCreation;";
 
-                SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
+                using SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
                 sqlite_cmd.Parameters.AddWithValue("@dtCreation", dtCreation + "%");
-                SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
+                using SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
                 while (myReader.Read())
                 {
                     report.Add(new Report(Int32.Parse(myReader["idReport"].ToString()),
@@ -180,16 +180,16 @@ namespace QuaviVan.Models
         public static int getByInfo(int idModel, int idUser, int idUserLastUpdate, string vSerialNumber, string dtCreation, string dtLastUpdate, int iStatus)
         {
             int idReport = 0;
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
                 string query = @"SELECT * FROM " + Global.TABLE_REPORT + " WHERE idModel = " + idModel + " AND idUser = " + idUser + " AND idUserLastUpdate = " + idUserLastUpdate + " AND vSerialNumber = @vSerialNumber AND dtCreation = @dtCreation AND dtLastUpdate = @dtLastUpdate AND iStatus = " + iStatus;
-                SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
+                using SQLiteCommand sqlite_cmd = new SQLiteCommand(query, myConnection);
                 sqlite_cmd.Parameters.AddWithValue("@vSerialNumber", vSerialNumber ?? "");
                 sqlite_cmd.Parameters.AddWithValue("@dtCreation", dtCreation ?? "");
                 sqlite_cmd.Parameters.AddWithValue("@dtLastUpdate", dtLastUpdate ?? "");
-                SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
+                using SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
                 while (myReader.Read())
                 {
                     idReport = Int32.Parse(myReader["idReport"].ToString());
@@ -205,11 +205,11 @@ namespace QuaviVan.Models
         public static int save(int idReport, int idModel, int idUser, int idUserLastUpdate, string vSerialNumber, string dtCreation, string dtLastUpdate, int iStatus)
         {
             int flag = 0;
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
-                SQLiteCommand cmd = myConnection.CreateCommand();
+                using SQLiteCommand cmd = myConnection.CreateCommand();
                 if (idReport > 0)
                 {
                     cmd.CommandText = " UPDATE " + Global.TABLE_REPORT + " SET idModel = " + idModel + ", idUser = " + idUser + ", idUserLastUpdate = " + idUserLastUpdate + ", vSerialNumber = @vSerialNumber, dtCreation = @dtCreation, dtLastUpdate = @dtLastUpdate, iStatus = " + iStatus + " WHERE idReport = " + idReport + ";";
@@ -236,11 +236,11 @@ namespace QuaviVan.Models
         public static bool delete(int idReport)
         {
             bool flag = false;
-            SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
             {
-                SQLiteCommand cmd = myConnection.CreateCommand();
+                using SQLiteCommand cmd = myConnection.CreateCommand();
                 cmd.CommandText = "DELETE FROM " + Global.TABLE_REPORT + " WHERE idReport = " + idReport + ";";
                 cmd.ExecuteNonQuery();
                 flag = true;

@@ -69,5 +69,14 @@ namespace AForge.Video.DirectShow
             if (NewFrame != null)
                 NewFrame(this, new NewFrameEventArgs(new Bitmap(640, 480)));
         }
+
+        // No capture thread runs here: Start() hands its one frame at once, so there is nothing to stop or wait for.
+        public void SignalToStop()
+        {
+        }
+
+        public void WaitForStop()
+        {
+        }
     }
 }

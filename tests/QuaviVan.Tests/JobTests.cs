@@ -132,6 +132,7 @@ namespace QuaviVan.Tests
             }
             Assert.Equal(Global.STATUS_SUCCESS, Assert.Single(Report.getAll()).Estatus);
             Assert.Equal(2, ReportImage.getByReport(idReport).Count);
+            Assert.Equal(0, openHandles());
         }
 
         [Fact]
@@ -161,6 +162,7 @@ namespace QuaviVan.Tests
             Assert.Equal("ABC0001_1.jpg", piece.vImage);
             Assert.Equal("tarjeta.png", piece.vImageSlices);
             Assert.Equal(Global.STATUS_ERROR, piece.iStatus);
+            Assert.Equal(0, openHandles());
         }
 
         [Fact]
@@ -250,6 +252,7 @@ namespace QuaviVan.Tests
             Assert.False(Model.save(0, 1, 1, "Modelo A", "SAP-A", "ABC", "a.png", "", ""));
             Assert.False(Slice.save(0, Global.TYPE_SLICES_SLICE, "Tarjeta", "", "SN-1", "", ""));
             Assert.False(RelationSlicesModel.save(0, 1, 1));
+            Assert.False(ReportImage.save(0, 1, 1, "", "", Global.STATUS_SUCCESS));
             Assert.Equal(0, openHandles());
         }
     }

@@ -40,18 +40,14 @@ namespace QuaviVan.Models
         public static List<ReportImage> getAll()
         {
             List<ReportImage> lstReportImage = new List<ReportImage>();
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
                 string query = "SELECT * FROM " + Global.TABLE_REPORT_IMAGE + ";";
 
-                command = new SQLiteCommand(query, con);
-                dr = command.ExecuteReader();
+                using SQLiteCommand command = new SQLiteCommand(query, con);
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     lstReportImage.Add(new ReportImage(int.Parse(dr["idReportImage"].ToString()),int.Parse(dr["idReport"].ToString()), int.Parse(dr["idSlices"].ToString()), dr["vImage"].ToString(), dr["vComent"].ToString(), int.Parse(dr["iStatus"].ToString())));
@@ -68,11 +64,7 @@ namespace QuaviVan.Models
         public static List<ReportImage> getByReport(int idReport)
         {
             List<ReportImage> lstReportImage = new List<ReportImage>();
-            SQLiteConnection con;
-            SQLiteCommand command;
-            SQLiteDataReader dr;
-
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
@@ -82,8 +74,8 @@ namespace QuaviVan.Models
                     " INNER JOIN " + Global.TABLE_SLICES + " ON Slices.idSlices = ReportImage.idSlices" +
                     " WHERE Report.idReport = "+ idReport.ToString()+";";
 
-                command = new SQLiteCommand(query, con);
-                dr = command.ExecuteReader();
+                using SQLiteCommand command = new SQLiteCommand(query, con);
+                using SQLiteDataReader dr = command.ExecuteReader();
                 while (dr.Read())
                 {
                     lstReportImage.Add(new ReportImage(int.Parse(dr["idReportImage"].ToString()), dr["vSlices"].ToString(), dr["vComent"].ToString(), dr["vImage"].ToString(), dr["vImageSlices"].ToString(),int.Parse(dr["iStatus"].ToString())));
@@ -100,13 +92,11 @@ namespace QuaviVan.Models
         public static bool save(int idReportImage, int idReport,int idSlices, string vImage, string vComent, int iStatus)
         {
             bool ret = false;
-            SQLiteConnection con;
-            SQLiteCommand command;
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
-                command = con.CreateCommand();
+                using SQLiteCommand command = con.CreateCommand();
                 if (idReportImage > 0)
                 {
                     command.CommandText = " UPDATE " + Global.TABLE_REPORT_IMAGE +
@@ -116,18 +106,17 @@ namespace QuaviVan.Models
                         ", vComent = @vComent" +
                         ", iStatus = " + iStatus.ToString()+
                         " WHERE idReportImage = " + idReportImage.ToString() + ";";
-                    ret = true;
                 }
                 else
                 {
                     command.CommandText = "INSERT INTO " + Global.TABLE_REPORT_IMAGE + " (idReport, idSlices,vImage,vComent,iStatus)" +
                         " VALUES(" + idReport.ToString() + ", "+idSlices.ToString()+", @vImage, @vComent, " + iStatus.ToString() + ");";
-                    ret = true;
                 }
                 command.Parameters.AddWithValue("@vImage", vImage ?? string.Empty);
                 command.Parameters.AddWithValue("@vComent", vComent ?? string.Empty);
 
                 command.ExecuteNonQuery();
+                ret = true;
                 return ret;
             }
             catch (Exception ex)
@@ -139,13 +128,11 @@ namespace QuaviVan.Models
         public static bool deleteByIdReport(int idReport)
         {
             bool ret = false;
-            SQLiteConnection con;
-            SQLiteCommand command;
-            con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
+            using SQLiteConnection con = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             con.Open();
             try
             {
-                command = con.CreateCommand();
+                using SQLiteCommand command = con.CreateCommand();
                 command.CommandText = "DELETE FROM " + Global.TABLE_REPORT_IMAGE + " WHERE idReport = "+ idReport.ToString()+";";
                 command.ExecuteNonQuery();
                 ret = true;

@@ -49,7 +49,7 @@ namespace QuaviVan.Controller
         public void loadControl()
         {
             cleanDetail();
-            dtModel_.ItemsSource = null;
+            dtModel.ItemsSource = null;
             listModel = new List<ModelList>();
 
             foreach (var item in Models.Model.getAll())
@@ -72,10 +72,10 @@ namespace QuaviVan.Controller
                 };
                 listModel.Add(model);
             }
-            IList<ModelList> x = new List<ModelList>();
+            IList<ModelList> listClone = new List<ModelList>();
             foreach (var item in listModel)
             {
-                x.Add(new ModelList
+                listClone.Add(new ModelList
                 {
                     idModel = item.idModel,
                     vModel = item.vModel,
@@ -87,14 +87,14 @@ namespace QuaviVan.Controller
                     dtCreation = item.dtCreation
                 });
             }
-            dtModel_.ItemsSource = x;
+            dtModel.ItemsSource = listClone;
         }
         public void cleanDetail()
         {
             gUserDetail.Visibility = Visibility.Hidden;
             pathImage = null;
             vImageOld.Text = string.Empty;
-            sidModel.Text = "0";
+            idModel.Text = "0";
             vModel.Text = string.Empty;
             vModelSAP.Text = string.Empty;
             vGae.Text = string.Empty;
@@ -182,7 +182,7 @@ namespace QuaviVan.Controller
                     String _path = GetDestinationPath(name_image, Common.Global.PATH_IMAGE_MODEL);
                     File.Copy(pathImage, _path, true);
                 }
-                isValid = Models.Model.save(Int32.Parse(sidModel.Text), iUserCreation, iUserLastUpdate, vModel.Text, vModelSAP.Text, vGae.Text,
+                isValid = Models.Model.save(Int32.Parse(idModel.Text), iUserCreation, iUserLastUpdate, vModel.Text, vModelSAP.Text, vGae.Text,
                     fileName, dateActual, dateActual2);
                 if (isValid) loadControl(); else vError.Text = Common.Global.ERROR_SAVE;
             }
@@ -195,7 +195,7 @@ namespace QuaviVan.Controller
             {
                 case MessageBoxResult.Yes:
                     Boolean _res = false;
-                    if (sidModel.Text != string.Empty) _res = Models.Model.delete(Int32.Parse(sidModel.Text));
+                    if (idModel.Text != string.Empty) _res = Models.Model.delete(Int32.Parse(idModel.Text));
                     if (_res) loadControl(); else vError.Text = Common.Global.ERROR_SAVE;
                     break;
                 case MessageBoxResult.No:
@@ -217,7 +217,7 @@ namespace QuaviVan.Controller
                     if (row.idModel == item.idModel)
                     {
                         isFound = true;
-                        sidModel.Text = row.idModel.ToString();
+                        idModel.Text = row.idModel.ToString();
                         vModel.Text = row.vModel;
                         vModelSAP.Text = row.vModelSAP;
                         vGae.Text = row.vGae;

@@ -39,7 +39,7 @@ namespace QuaviVan.Controller
         }
         #endregion
 
-        #region Mthods
+        #region Methods
         public void loadControl()
         {
             string user = String.Empty;

@@ -19,7 +19,7 @@ namespace QuaviVan.Controller
         public string pathImage;
         public string fileName;
 
-        private IList<ckeckModel> listObj = new List<ckeckModel>();
+        private IList<CheckModel> listObj = new List<CheckModel>();
         private IList<SlicesList> listSlices = new List<SlicesList>();
         public AdminSlices()
         {
@@ -96,21 +96,21 @@ namespace QuaviVan.Controller
             }
             vTypeSlices.SelectedValue = vTypeSlicesSelected;
 
-            listObj = new List<ckeckModel>();
+            listObj = new List<CheckModel>();
 
             foreach (Model item in Model.getAll())
             {
-                ckeckModel modCheck = new ckeckModel();
+                CheckModel modCheck = new CheckModel();
                 modCheck.idModel = item.idModel;
                 modCheck.vModel = item.vModel;
                 modCheck.iStatus = false;
                 listObj.Add(modCheck);
             }
             listModel.ItemsSource = null;
-            var listClone = new List<ckeckModel>();
-            foreach (ckeckModel obj in listObj)
+            var listClone = new List<CheckModel>();
+            foreach (CheckModel obj in listObj)
             {
-                listClone.Add(new ckeckModel
+                listClone.Add(new CheckModel
                 {
                     vModel = obj.vModel,
                     iStatus = obj.iStatus
@@ -131,20 +131,20 @@ namespace QuaviVan.Controller
         {
             foreach (Object obj in listModel.ItemsSource)
             {
-                ckeckModel modCheck = (ckeckModel)obj;
+                CheckModel modCheck = (CheckModel)obj;
                 if (!modCheck.iStatus)
                 {
-                    foreach (ckeckModel item in listObj)
+                    foreach (CheckModel item in listObj)
                         if (modCheck.vModel == item.vModel)
                             item.iStatus = false;
                 }
 
             }
             listModel.ItemsSource = null;
-            var listClone = new List<ckeckModel>();
-            foreach (ckeckModel obj in listObj)
+            var listClone = new List<CheckModel>();
+            foreach (CheckModel obj in listObj)
             {
-                listClone.Add(new ckeckModel
+                listClone.Add(new CheckModel
                 {
                     vModel = obj.vModel,
                     iStatus = obj.iStatus
@@ -158,20 +158,20 @@ namespace QuaviVan.Controller
         {
             foreach (Object obj in listModel.ItemsSource)
             {
-                ckeckModel modCheck = (ckeckModel)obj;
+                CheckModel modCheck = (CheckModel)obj;
                 if (modCheck.iStatus)
                 {
-                    foreach (ckeckModel item in listObj)
+                    foreach (CheckModel item in listObj)
                         if (modCheck.vModel == item.vModel)
                             item.iStatus = true;
                 }
 
             }
             listModel.ItemsSource = null;
-            var listClone = new List<ckeckModel>();
-            foreach (ckeckModel obj in listObj)
+            var listClone = new List<CheckModel>();
+            foreach (CheckModel obj in listObj)
             {
-                listClone.Add(new ckeckModel
+                listClone.Add(new CheckModel
                 {
                     vModel = obj.vModel,
                     iStatus = obj.iStatus
@@ -259,7 +259,7 @@ namespace QuaviVan.Controller
                         flagAux = RelationSlicesModel.delete(idRelationSlices);
                     if (flagAux)
                     {
-                        foreach (ckeckModel obj in listObj)
+                        foreach (CheckModel obj in listObj)
                         {
                             if (obj.iStatus)
                                 flag = RelationSlicesModel.save(idSlicesRelation, obj.idModel, idRelationSlices);
@@ -327,21 +327,21 @@ namespace QuaviVan.Controller
 
                         vTypeSlices.SelectedValue = TypeSlices.getTypeSlicesById(item.idTypeSlices);
 
-                        listObj = new List<ckeckModel>();
+                        listObj = new List<CheckModel>();
                         foreach (Model obj in Model.getAll())
                         {
                             bool flagExist = RelationSlicesModel.existRelation(item.idSlices, obj.idModel);
-                            ckeckModel modCheck = new ckeckModel();
+                            CheckModel modCheck = new CheckModel();
                             modCheck.idModel = obj.idModel;
                             modCheck.vModel = obj.vModel;
                             modCheck.iStatus = flagExist;
                             listObj.Add(modCheck);
                         }
                         listModel.ItemsSource = null;
-                        var listClone = new List<ckeckModel>();
-                        foreach (ckeckModel obj in listObj)
+                        var listClone = new List<CheckModel>();
+                        foreach (CheckModel obj in listObj)
                         {
-                            listClone.Add(new ckeckModel
+                            listClone.Add(new CheckModel
                             {
                                 vModel = obj.vModel,
                                 iStatus = obj.iStatus
@@ -380,7 +380,7 @@ namespace QuaviVan.Controller
             public string vImage { get; set; }
             public string dtCreation { get; set; }
         }
-        internal class ckeckModel
+        internal class CheckModel
         {
             public int idModel { get; set; }
             public string vModel { get; set; }

@@ -50,7 +50,7 @@ namespace QuaviVan.Controller
         // local device
         private VideoCaptureDevice LocalWebCam;
         // local connected WEb CAM collection
-        public FilterInfoCollection LoaclWebCamsCollection;
+        public FilterInfoCollection LocalWebCamsCollection;
         #endregion
         private IList<CheckListItem> listObj = new List<CheckListItem>();
         public class CheckListItem
@@ -85,7 +85,7 @@ namespace QuaviVan.Controller
             vSerialNumber.Text = string.Empty;
             vSerialNumber2.Text = string.Empty;
             vSlicesModel.Text = string.Empty;
-            iProgresssBarModel.Value = 0;
+            iProgressBarModel.Value = 0;
             btnNext.Visibility = Visibility.Hidden;
             btnNext.IsEnabled = true;
             vSerialNumber.Focus();
@@ -221,7 +221,7 @@ namespace QuaviVan.Controller
         {
             vError.Text = string.Empty;
             btnNext.Visibility = Visibility.Hidden;
-            iProgresssBarModel.Foreground = (SolidColorBrush)new BrushConverter().ConvertFromString("#FF901821");
+            iProgressBarModel.Foreground = (SolidColorBrush)new BrushConverter().ConvertFromString("#FF901821");
             bool vSerialNumber_ = false;
             bool vSerialNumber2_ = false;
             bool vSlicesModel_ = false;
@@ -233,22 +233,22 @@ namespace QuaviVan.Controller
                 vSlicesModel_ = true;
 
             if (!vSerialNumber_ && !vSerialNumber2_)
-                iProgresssBarModel.Value = 0;
+                iProgressBarModel.Value = 0;
 
             if (vSerialNumber_ && !vSerialNumber2_)
-                iProgresssBarModel.Value = 33;
+                iProgressBarModel.Value = 33;
 
             if (!vSerialNumber_ && vSerialNumber2_)
-                iProgresssBarModel.Value = 33;
+                iProgressBarModel.Value = 33;
 
             if (vSerialNumber_ && vSerialNumber2_ && vSerialNumber.Text != vSerialNumber2.Text && !vSlicesModel_)
             {
-                iProgresssBarModel.Value = 33;
+                iProgressBarModel.Value = 33;
             }
 
             if (vSerialNumber_ && vSerialNumber2_ && vSerialNumber.Text == vSerialNumber2.Text && !vSlicesModel_)
             {
-                iProgresssBarModel.Value = 66;
+                iProgressBarModel.Value = 66;
             }
 
             if (vSerialNumber_ && vSerialNumber2_ && vSerialNumber.Text == vSerialNumber2.Text && vSlicesModel_)
@@ -256,8 +256,8 @@ namespace QuaviVan.Controller
                 vGae = vSerialNumber.Text.Length >= 3 ? vSerialNumber.Text.Substring(0, 3) : vSerialNumber.Text;
                 if (valGae(vGae))
                 {
-                    iProgresssBarModel.Value = 100;
-                    iProgresssBarModel.Foreground = new SolidColorBrush(Colors.Green);
+                    iProgressBarModel.Value = 100;
+                    iProgressBarModel.Foreground = new SolidColorBrush(Colors.Green);
                     btnNext.Visibility = Visibility.Visible;
                 }
                 else
@@ -265,7 +265,7 @@ namespace QuaviVan.Controller
                     string path = GetDestinationPath(Global.IMAGE_DEFAULT, Global.PATH_IMAGE_MODEL);
                     vImage.Source = new BitmapImage(new Uri(path));
 
-                    iProgresssBarModel.Value = 66;
+                    iProgressBarModel.Value = 66;
                     vError.Text = Global.ERROR_SCAN_MATCH_NUMBER_SERIE;
                 }
             }
@@ -685,12 +685,12 @@ namespace QuaviVan.Controller
         #region Cam
         private void CaptureProcess_Loaded(object sender, RoutedEventArgs e)
         {
-            LoaclWebCamsCollection = new FilterInfoCollection(FilterCategory.VideoInputDevice);
+            LocalWebCamsCollection = new FilterInfoCollection(FilterCategory.VideoInputDevice);
             //if at least one camera
-            if (LoaclWebCamsCollection.Count > 0)
+            if (LocalWebCamsCollection.Count > 0)
             {
                 contImageReport.Visibility = Visibility.Visible;
-                LocalWebCam = new VideoCaptureDevice(LoaclWebCamsCollection[0].MonikerString);
+                LocalWebCam = new VideoCaptureDevice(LocalWebCamsCollection[0].MonikerString);
                 LocalWebCam.NewFrame += new NewFrameEventHandler(Cam_NewFrame);
                 LocalWebCam.Start();
             }

@@ -165,14 +165,14 @@ namespace QuaviVan.Controller
             }
             if (isValid)
             {
-                string dateActual = DateTime.Now.ToString(Common.Global.FORMAT_DD_MM_YYYY_HH_mm_ss);
+                string dateCreation = DateTime.Now.ToString(Common.Global.FORMAT_DD_MM_YYYY_HH_mm_ss);
                 int iUserCreation = Common.Global.ID_USER_LOGIN;
-                string dateActual2 = DateTime.Now.ToString(Common.Global.FORMAT_DD_MM_YYYY_HH_mm_ss);
+                string dateLastUpdate = DateTime.Now.ToString(Common.Global.FORMAT_DD_MM_YYYY_HH_mm_ss);
                 int iUserLastUpdate = Common.Global.ID_USER_LOGIN;
                 if (iTypeSave.Text == Common.Global.TYPE_SAVE_EDIT.ToString())
                 {
                     iUserCreation = idUserCreation_old;
-                    dateActual = dtCreation.Text;
+                    dateCreation = dtCreation.Text;
                 }
                 //Image save 
                 if (pathImage != null)
@@ -183,7 +183,7 @@ namespace QuaviVan.Controller
                     File.Copy(pathImage, _path, true);
                 }
                 isValid = Models.Model.save(Int32.Parse(idModel.Text), iUserCreation, iUserLastUpdate, vModel.Text, vModelSAP.Text, vGae.Text,
-                    fileName, dateActual, dateActual2);
+                    fileName, dateCreation, dateLastUpdate);
                 if (isValid) loadControl(); else vError.Text = Common.Global.ERROR_SAVE;
             }
         }

@@ -357,8 +357,8 @@ namespace QuaviVan.Controller
             Boolean haveSlices = false;
             string color = String.Empty;
 
-            DataGrid mylistBox = (DataGrid)sender;
-            Reportes mySelectedItem = (Reportes)mylistBox.SelectedItem;
+            DataGrid myDataGrid = (DataGrid)sender;
+            Reportes mySelectedItem = (Reportes)myDataGrid.SelectedItem;
             string myPath = String.Empty;
 
             if (mySelectedItem != null)

@@ -209,9 +209,9 @@ namespace QuaviVan.Controller
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
             Boolean vValid = true;
-            bool vNumber = Regex.IsMatch(vPassword.Password, @"[A-Z]");
-            bool vLetter = Regex.IsMatch(vPassword.Password, @"[a-z]");
-            bool vSimple = Regex.IsMatch(vPassword.Password, @"[0-9]");
+            bool vUpperCase = Regex.IsMatch(vPassword.Password, @"[A-Z]");
+            bool vLowerCase = Regex.IsMatch(vPassword.Password, @"[a-z]");
+            bool vNumber = Regex.IsMatch(vPassword.Password, @"[0-9]");
 
             if (vUser.Text == string.Empty)
             {
@@ -228,7 +228,7 @@ namespace QuaviVan.Controller
                 vError.Text = Global.ERROR_PASSWORD_LENGTH;
                 vValid = false;
             }
-            else if (!vNumber || (!vLetter || !vSimple))
+            else if (!vUpperCase || (!vLowerCase || !vNumber))
             {
                 vError.Text = Global.ERROR_PASSWORD_VALID;
                 vValid = false;

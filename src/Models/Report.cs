@@ -75,7 +75,7 @@ namespace QuaviVan.Models
         }
         public static int getIdBySerialNumber(string vSerialNumber)
         {
-            int flag = 0;
+            int idReport = 0;
             using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
@@ -93,14 +93,14 @@ namespace QuaviVan.Models
                 using SQLiteDataReader myReader = sqlite_cmd.ExecuteReader();
                 while (myReader.Read())
                 {
-                   flag = Int32.Parse(myReader["idReport"].ToString());                        
+                   idReport = Int32.Parse(myReader["idReport"].ToString());                        
                 }
-                return flag;
+                return idReport;
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "", MessageBoxButton.OK);
-                return flag;
+                return idReport;
             }
         }
 
@@ -204,7 +204,7 @@ namespace QuaviVan.Models
         }
         public static int save(int idReport, int idModel, int idUser, int idUserLastUpdate, string vSerialNumber, string dtCreation, string dtLastUpdate, int iStatus)
         {
-            int flag = 0;
+            int idReportSaved = 0;
             using SQLiteConnection myConnection = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
             myConnection.Open();
             try
@@ -223,13 +223,13 @@ namespace QuaviVan.Models
                 cmd.Parameters.AddWithValue("@dtLastUpdate", dtLastUpdate ?? "");
 
                 cmd.ExecuteNonQuery();
-                flag = getByInfo(idModel, idUser, idUserLastUpdate, vSerialNumber, dtCreation, dtLastUpdate, iStatus);
-                return flag;
+                idReportSaved = getByInfo(idModel, idUser, idUserLastUpdate, vSerialNumber, dtCreation, dtLastUpdate, iStatus);
+                return idReportSaved;
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "", MessageBoxButton.OK);
-                return flag;
+                return idReportSaved;
             }
         }
 

@@ -100,8 +100,7 @@ namespace QuaviVan.Controller
         {
             //set default image
             string pathDefaultIniSlices = GetDestinationPath(Global.IMAGE_DEFAULT, Global.PATH_IMAGE_MODEL);
-            string pathDefaultIniSlices_ = GetDestinationPath(Global.IMAGE_DEFAULT, Global.PATH_IMAGE_MODEL);
-            vImageSlices.Source = new BitmapImage(new Uri(pathDefaultIniSlices_));
+            vImageSlices.Source = new BitmapImage(new Uri(pathDefaultIniSlices));
             vImageReport.Source = new BitmapImage(new Uri(pathDefaultIniSlices));
 
             checkBoxSlice.Content = string.Empty;
@@ -207,7 +206,7 @@ namespace QuaviVan.Controller
             {
                 if (iItemIndex == obj.NoItem)
                 {
-                    obj.ComentarioSlice = vComentSlice.Text; ;
+                    obj.ComentarioSlice = vComentSlice.Text;
                 }
             }
         }

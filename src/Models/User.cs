@@ -381,7 +381,7 @@ namespace QuaviVan.Models
                     using SQLiteConnection conn = new SQLiteConnection("Data Source=" + Global.DATABASE + ";");
                     conn.Open();
                     using SQLiteCommand cmd = conn.CreateCommand();
-                    cmd.CommandText = " UPDATE " + Global.TABLE_USER + " SET iTried = " + 0 + " WHERE vUser = @vUser;";
+                    cmd.CommandText = " UPDATE " + Global.TABLE_USER + " SET iTried = " + Global.TRIED_DEFAULT + " WHERE vUser = @vUser;";
                     cmd.Parameters.AddWithValue("@vUser", vUser);
                     cmd.ExecuteNonQuery();
                     result = true;

@@ -9,8 +9,8 @@ namespace QuaviVan
     {
         private void Application_Startup(object sender, StartupEventArgs e)
         {
-            if (!File.Exists(Global.DATABASE))
-                Database.create();
+            if (!File.Exists(Global.DATABASE) && !Database.create())
+                Shutdown();
         }
     }
 }

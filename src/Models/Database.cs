@@ -24,6 +24,9 @@ namespace QuaviVan.Models
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "", MessageBoxButton.OK);
+                // Opening the connection made the file: remove it, so that the next start runs the script again.
+                myConnection.Close();
+                File.Delete(Global.DATABASE);
                 return flag;
             }
         }

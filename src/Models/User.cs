@@ -55,7 +55,7 @@ namespace QuaviVan.Models
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message);
+                MessageBox.Show(ex.Message, "", MessageBoxButton.OK);
                 return result;
             }
             finally

@@ -242,10 +242,27 @@ namespace QuaviVan.Tests
         {
             Global.DATABASE = Path.Combine(Path.GetTempPath(), "quavivan-" + Guid.NewGuid().ToString("N") + ".db");
 
+            // A first start without the schema script shows the error and leaves no empty file, so the next start runs the script.
+            string currentDirectory = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory().FullName);
+            try
+            {
+                Assert.False(Database.create());
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(currentDirectory);
+            }
+            Assert.Contains(Global.DATABASE_SCRIPT, MessageBox.LastMessage);
+            Assert.False(File.Exists(Global.DATABASE));
+
             Assert.Empty(Model.getAll());
             Assert.Contains("no such table", MessageBox.LastMessage);
             MessageBox.LastMessage = null;
             Assert.False(User.save(0, 1, "operador", "x", 0, "", "", Global.STATUS_USER_OK));
+            Assert.Contains("no such table", MessageBox.LastMessage);
+            MessageBox.LastMessage = null;
+            Assert.False(User.login(ADMIN, md5(ADMIN_PASSWORD)));
             Assert.Contains("no such table", MessageBox.LastMessage);
 
             // A save that fails is reported as failed, not as saved.

@@ -37,6 +37,7 @@ namespace QuaviVan.Controller
         public int iItemIndex = 1;
         public int contItems = 0;
         public int totalItems = 0;
+        public string vStartDateTime = "";
 
 
         #region webCam
@@ -150,6 +151,7 @@ namespace QuaviVan.Controller
             contItems = 0;
             totalItems = 0;
             listObj = new List<CheckListItem>();
+            vStartDateTime = DateTime.Now.ToString(Global.FORMAT_MM_DD_YYYY_HH_mm_ss);
 
             foreach (var vSlices in Slice.getReleaseByGae(vGae))
             {
@@ -488,7 +490,7 @@ namespace QuaviVan.Controller
                 if (captureImage != null)
                     captureImage(latestFrame);
 
-                var image = BitmapImageToBitmap(latestFrame);
+                using var image = BitmapImageToBitmap(latestFrame);
                 image.Save(Global.PATH_IMAGE_TEMP + vNameFile, ImageFormat.Jpeg);
 
                 vImageReport.Source = new BitmapImage(new Uri(path));
@@ -554,7 +556,7 @@ namespace QuaviVan.Controller
 
                     loadComent();
                     int _idReportImage = 0;
-                    string vStartDateTime_ = DateTime.Now.ToString(Global.FORMAT_MM_DD_YYYY_HH_mm_ss);
+                    string vStartDateTime_ = vStartDateTime;
                     string vEndDateTime = DateTime.Now.ToString(Global.FORMAT_MM_DD_YYYY_HH_mm_ss);
 
                     int idReport = Report.getIdBySerialNumber(vSerialNumber.Text);
@@ -599,7 +601,7 @@ namespace QuaviVan.Controller
 
                     loadComent();
                     int _idReportImage = 0;
-                    string vStartDateTime_ = DateTime.Now.ToString(Global.FORMAT_MM_DD_YYYY_HH_mm_ss);
+                    string vStartDateTime_ = vStartDateTime;
                     string vEndDateTime = DateTime.Now.ToString(Global.FORMAT_MM_DD_YYYY_HH_mm_ss);
 
                     int idReport = Report.getIdBySerialNumber(vSerialNumber.Text);
@@ -644,7 +646,7 @@ namespace QuaviVan.Controller
 
                     loadComent();
                     int _idReportImage = 0;
-                    string vStartDateTime_ = DateTime.Now.ToString(Global.FORMAT_MM_DD_YYYY_HH_mm_ss);
+                    string vStartDateTime_ = vStartDateTime;
                     string vEndDateTime = DateTime.Now.ToString(Global.FORMAT_MM_DD_YYYY_HH_mm_ss);
 
                     int idReport = Report.getIdBySerialNumber(vSerialNumber.Text);
@@ -717,9 +719,9 @@ namespace QuaviVan.Controller
             {
                 // stream event
                 // First Clone the bitmap
-                System.Drawing.Image img = (Bitmap)eventArgs.Frame.Clone();
+                using System.Drawing.Image img = (Bitmap)eventArgs.Frame.Clone();
                 // create a memory stream of image
-                MemoryStream ms = new MemoryStream();
+                using MemoryStream ms = new MemoryStream();
                 // save the clone to memory stream as BMP format
                 img.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
 
@@ -729,6 +731,8 @@ namespace QuaviVan.Controller
                 // buil BitmapImage
                 BitmapImage bi = new BitmapImage();
                 bi.BeginInit();
+                // decode now, so that the stream can be released
+                bi.CacheOption = BitmapCacheOption.OnLoad;
                 bi.StreamSource = ms;
                 bi.EndInit();
                 bi.Freeze();
@@ -757,7 +761,7 @@ namespace QuaviVan.Controller
                 enc.Frames.Add(BitmapFrame.Create(bitmapImage));
                 enc.Save(outStream);
                 // convert IO Stream to Drawign Bitap / 
-                System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream);
+                using System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(outStream);
 
                 return new System.Drawing.Bitmap(bitmap);
             }

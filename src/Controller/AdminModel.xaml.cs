@@ -177,7 +177,7 @@ namespace QuaviVan.Controller
                 //Image save 
                 if (pathImage != null)
                 {
-                    if (!Directory.Exists(Common.Global.PATH_IMAGE_MODEL)) Directory.CreateDirectory(Common.Global.PATH_IMAGE_MODEL);
+                    if (!Directory.Exists(GetDestinationPath("", Common.Global.PATH_IMAGE_MODEL))) Directory.CreateDirectory(GetDestinationPath("", Common.Global.PATH_IMAGE_MODEL));
                     String name_image = Path.GetFileName(pathImage);
                     String _path = GetDestinationPath(name_image, Common.Global.PATH_IMAGE_MODEL);
                     File.Copy(pathImage, _path, true);
@@ -225,6 +225,7 @@ namespace QuaviVan.Controller
                         dtLastUpdate.Text = row.dtLastUpdate;
                         vImageOld.Text = row.vImage;
                         fileName = row.vImage;
+                        pathImage = null;
                         idUserCreation_old = row.idUserCreation;
                         idUserLastUpdate_old = row.idUserLastUpdate;
                         string _path = string.Empty;

@@ -244,8 +244,8 @@ namespace QuaviVan.Controller
                 if (pathImage != null)
                 {
                     // crear folder images Slis
-                    if (!System.IO.Directory.Exists(Global.PATH_IMAGE_SLICE))
-                        System.IO.Directory.CreateDirectory(Global.PATH_IMAGE_SLICE);
+                    if (!System.IO.Directory.Exists(GetDestinationPath("", Global.PATH_IMAGE_SLICE)))
+                        System.IO.Directory.CreateDirectory(GetDestinationPath("", Global.PATH_IMAGE_SLICE));
                     string file = System.IO.Path.GetFileName(pathImage);
                     string destFile = GetDestinationPath(file, Global.PATH_IMAGE_SLICE);
                     System.IO.File.Copy(pathImage, destFile, true);
@@ -262,10 +262,10 @@ namespace QuaviVan.Controller
                         foreach (CheckModel obj in listObj)
                         {
                             if (obj.iStatus)
-                                flag = RelationSlicesModel.save(idSlicesRelation, obj.idModel, idRelationSlices);
+                                flag = RelationSlicesModel.save(idSlicesRelation, obj.idModel, idRelationSlices) && flag;
                         }
                     }
-                    if (flag)
+                    if (flag && flagAux)
                         loadControl();
                     else
                         vError.Text = Global.ERROR_SAVE;
@@ -318,6 +318,7 @@ namespace QuaviVan.Controller
                         vComent.Text = item.vComent;
                         vImageOld.Text = item.vImage;
                         fileName = item.vImage;
+                        pathImage = null;
                         string destPath = "";
                         if (item.vImage != string.Empty)
                             destPath = GetDestinationPath(item.vImage, Global.PATH_IMAGE_SLICE);

@@ -481,17 +481,17 @@ namespace QuaviVan.Controller
 
             if (vSerialNumber.Text != "" && latestFrame != null)
             {
-                if (!Directory.Exists(Global.PATH_IMAGE_TEMP))
-                    Directory.CreateDirectory(Global.PATH_IMAGE_TEMP);
+                if (!Directory.Exists(GetDestinationPath("", Global.PATH_IMAGE_TEMP)))
+                    Directory.CreateDirectory(GetDestinationPath("", Global.PATH_IMAGE_TEMP));
 
-                if (!Directory.Exists(Global.PATH_IMAGE_REPORT))
-                    Directory.CreateDirectory(Global.PATH_IMAGE_REPORT);
+                if (!Directory.Exists(GetDestinationPath("", Global.PATH_IMAGE_REPORT)))
+                    Directory.CreateDirectory(GetDestinationPath("", Global.PATH_IMAGE_REPORT));
 
                 if (captureImage != null)
                     captureImage(latestFrame);
 
                 using var image = BitmapImageToBitmap(latestFrame);
-                image.Save(Global.PATH_IMAGE_TEMP + vNameFile, ImageFormat.Jpeg);
+                image.Save(path, ImageFormat.Jpeg);
 
                 vImageReport.Source = new BitmapImage(new Uri(path));
                 foreach (CheckListItem obj in listObj)
@@ -571,7 +571,7 @@ namespace QuaviVan.Controller
                             {
                                 string vNameFile_ = Path.GetFileName(Global.PATH_IMAGE_TEMP + obj.ImagenSlice);
                                 string pathToBD_ = GetDestinationPath(vNameFile_, Global.PATH_IMAGE_REPORT);
-                                File.Copy(Global.PATH_IMAGE_TEMP + obj.ImagenSlice, pathToBD_, true);
+                                File.Copy(GetDestinationPath(obj.ImagenSlice, Global.PATH_IMAGE_TEMP), pathToBD_, true);
                             }
                             
                             if (obj.IsSelected)
@@ -616,7 +616,7 @@ namespace QuaviVan.Controller
                             {
                                 string vNameFile_ = Path.GetFileName(Global.PATH_IMAGE_TEMP + obj.ImagenSlice);
                                 string pathToBD_ = GetDestinationPath(vNameFile_, Global.PATH_IMAGE_REPORT);
-                                File.Copy(Global.PATH_IMAGE_TEMP + obj.ImagenSlice, pathToBD_, true);
+                                File.Copy(GetDestinationPath(obj.ImagenSlice, Global.PATH_IMAGE_TEMP), pathToBD_, true);
                             }
 
                             if (obj.IsSelected)
@@ -661,7 +661,7 @@ namespace QuaviVan.Controller
                             {
                                 string vNameFile_ = Path.GetFileName(Global.PATH_IMAGE_TEMP + obj.ImagenSlice);
                                 string pathToBD_ = GetDestinationPath(vNameFile_, Global.PATH_IMAGE_REPORT);
-                                File.Copy(Global.PATH_IMAGE_TEMP + obj.ImagenSlice, pathToBD_, true);
+                                File.Copy(GetDestinationPath(obj.ImagenSlice, Global.PATH_IMAGE_TEMP), pathToBD_, true);
                             }
 
                             if (obj.IsSelected)
